@@ -139,6 +139,26 @@ namespace peDominoc01
                                                   ExactSpelling = true)]
         private static extern int peSetCameraPos(float posx, float posy, float posz);
 
+        public static void Main()
+        {
+            InitPeaceEngine();
+            peInitPhysics();
+            peCreateGround();
+            peSetCameraPos(-1.15f, 8.0f, 4.0f);
+            peSetCameraLookAt(-1.15f, -6.0f, 2.5f);
+            CreateTower();
+            while (!peIsShutdown())
+            {
+                peBeginScene();
+                stepSim(1);
+                peDrawGround();
+                peDrawObjs();
+                peRender();
+                MainLoop();
+            }
+            peShutdown();
+        }
+
         static void CreateTower()
         {
             int i = default, k, m, n;
@@ -176,6 +196,13 @@ namespace peDominoc01
             loopTo = n - 1;
             for (i = 0; i <= loopTo; ++i)
                 peSimulationStep(0);
+        }
+
+        static void drop_object()
+        {
+            int objID = peCreateObj(0, -1.15f, -6.0f, 8.0f, 0.0f, 0.0f, 0.0f, 0.0f, 0.5f, 0.5f, 0.5f);
+            peAddForce(objID, 0.0f, 0.0f, -200.0f);
+            ++objcount;
         }
 
         static void MainLoop()
