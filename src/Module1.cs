@@ -168,10 +168,10 @@ namespace peDominoc01
                 {
                     if (n <= i)
                         continue;
-                    int retval = peSetObjPos((float)(n * 0.5 - 4.9),-6.0f, (float)(m * 0.75 - 0.45));
-                    retval = peSetObjRot(0.0f, 0.0f, 0.0f, 0.0f);
-                    retval = peSetObjSize(0.15f, 0.5f, 0.5f);
-                    retval = peCreateObjEx(0);
+                    peSetObjPos((float)(n * 0.5 - 4.9),-6.0f, (float)(m * 0.75 - 0.45));
+                    peSetObjRot(0.0f, 0.0f, 0.0f, 0.0f);
+                    peSetObjSize(0.15f, 0.5f, 0.5f);
+                    peCreateObjEx(0);
                     ++objcount;
                 }
 
@@ -179,10 +179,10 @@ namespace peDominoc01
                 {
                     if (k <= i)
                         continue;
-                    int retval = peSetObjPos((float)(k * 0.5 - 4.65),-6.0f, (float)(m * 0.75 + 0.004));
-                    retval = peSetObjRot(0.0f, 0.0f, 0.0f, 0.0f);
-                    retval = peSetObjSize(0.5f, 0.5f, 0.12f);
-                    retval = peCreateObjEx(0);
+                    peSetObjPos((float)(k * 0.5 - 4.65),-6.0f, (float)(m * 0.75 + 0.004));
+                    peSetObjRot(0.0f, 0.0f, 0.0f, 0.0f);
+                    peSetObjSize(0.5f, 0.5f, 0.12f);
+                    peCreateObjEx(0);
                     ++objcount;
                 }
                 ++i;
