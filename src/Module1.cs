@@ -161,10 +161,10 @@ namespace peDominoc01
 
         static void CreateTower()
         {
-            int i = default, k, m, n;
+            int i = 0, k, m, n;
             for (m = 1; m <= 8; ++m)
             {
-                for (n = 1; n < 16 - m * 1; ++n)
+                for (n = 1; n < 16 - m; ++n)
                 {
                     if (n <= i)
                         continue;
@@ -175,7 +175,7 @@ namespace peDominoc01
                     ++objcount;
                 }
 
-                for (k = 1; k < 15 - m * 1; ++k)
+                for (k = 1; k < 15 - m; ++k)
                 {
                     if (k <= i)
                         continue;
@@ -191,10 +191,7 @@ namespace peDominoc01
 
         static void stepSim(int n)
         {
-            int i;
-            int loopTo;
-            loopTo = n - 1;
-            for (i = 0; i <= loopTo; ++i)
+            for (int i = 0; i < n; ++i)
                 peSimulationStep(0);
         }
 
